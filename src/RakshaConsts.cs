@@ -1,0 +1,7 @@
+public static class RakshaConsts
+{
+	/// <summary>
+	/// Matches the "config" channel used as a literal elsewhere.
+	/// </summary>
+	public const string LOG_CH = "config";
+}
