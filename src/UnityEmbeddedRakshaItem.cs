@@ -8,7 +8,8 @@ public partial class UnityEmbeddedRakshaItem<BASE_TYPE>
 {
 	public override RakshaItem Item
 	{
-		get { return TypedItem; }
+		get { return _typedItem; }
+		set { _typedItem = (BASE_TYPE) value; }
 	}
 	public override System.Type ItemBaseType
 	{
