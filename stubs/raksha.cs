@@ -58,7 +58,7 @@ namespace raksha
 		 */
 		public static T FromBytes<T>(byte[] bytes, RakshaRoot root) where T : RakshaItem
 		{
-			T item = JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(bytes));
+			T item = RakshaJson.Deserialize<T>(Encoding.UTF8.GetString(bytes), true);
 			if(item == null)
 				throw new FormatException("No " + typeof(T).Name + " in the bytes");
 			return item;
