@@ -274,8 +274,8 @@ public class ConfigHandle<TO>
 			// An empty file counts as missing, so a zero-length cache falls back to baked.
 			if(bytes != null && bytes.Length > 0)
 			{
+				to = raksha.ProtoInput.FromBytes<TO>(bytes, root);
 				checksum = ChecksumCalculator.Calc(bytes);
-				return raksha.ProtoInput.FromBytes<TO>(bytes, root);
 			}
 		}
 		catch(Exception e)

@@ -130,6 +130,7 @@ public class ConfigHandleTests : IDisposable
 		Bake(2);
 		_handle.Save(_junk);
 		Assert.Equal(2, _handle.Data.Lives);
+		Assert.Equal(ChecksumCalculator.Calc(Config(2).ToBytes()), _handle.Checksum);
 		_handle.SaveToFile(_junk, _handle.GetBakedFilePath(), out _);
 		_handle.UnloadBaked();
 		Assert.Equal(0, _handle.BakedConfig.Lives);
