@@ -1,4 +1,5 @@
 using System;
+using System.Numerics;
 using raksha;
 using UnityEngine;
 
@@ -35,10 +36,10 @@ public static class ConfigUtils
 					firstIndex2 = bIn.Length;
 				}
 
-				// shove those values into variables and convert them to a long
-				val = Math.Sign(
-					long.Parse(aStr.Substring(index1, firstIndex1 - index1)) - long.Parse(bStr.Substring(index2, firstIndex2 - index2))
-				);
+				// shove those values into variables and convert them to a BigInteger, so a digit run of any length fits
+				val = (
+					BigInteger.Parse(aStr.Substring(index1, firstIndex1 - index1)) - BigInteger.Parse(bStr.Substring(index2, firstIndex2 - index2))
+				).Sign;
 
 				// move our index
 				index1 = firstIndex1;

@@ -204,6 +204,7 @@ public class ConfigHandleTests : IDisposable
 		var names = new List<string> { "file10", "File2", "file1", "file" };
 		names.Sort(ConfigUtils.NaturalSortCompare);
 		Assert.Equal(new[] { "file", "file1", "File2", "file10" }, names);
+		Assert.True(ConfigUtils.NaturalSortCompare("id99999999999999999999", "id100000000000000000000") < 0);
 	}
 
 	[Fact]
