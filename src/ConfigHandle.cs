@@ -93,7 +93,7 @@ public class ConfigHandle<TO>
 		}
 		catch(Exception e)
 		{
-			Logger.WarnCh("config", "DeleteCache error: " + e);
+			Logger.WarnCh(RakshaConsts.LOG_CH, "DeleteCache error: " + e);
 		}
 	}
 
@@ -154,7 +154,7 @@ public class ConfigHandle<TO>
 		}
 		catch(Exception e)
 		{
-			Logger.Warn("config", e);
+			Logger.Warn(RakshaConsts.LOG_CH, e);
 		}
 
 		// Any failure, including a missing resource, yields an empty database, so BakedConfig is
@@ -239,7 +239,7 @@ public class ConfigHandle<TO>
 			}
 			catch(Exception e)
 			{
-				Logger.WarnCh("config", "Error saving to " + path + "\n" + e);
+				Logger.WarnCh(RakshaConsts.LOG_CH, "Error saving to " + path + "\n" + e);
 			}
 		}
 
@@ -280,7 +280,7 @@ public class ConfigHandle<TO>
 		}
 		catch(Exception e)
 		{
-			Logger.WarnCh("config", e);
+			Logger.WarnCh(RakshaConsts.LOG_CH, e);
 		}
 		return to;
 	}
@@ -316,7 +316,7 @@ public class ConfigHandle<TO>
 		// exists.
 		if(IsCacheExpired())
 		{
-			Logger.DebugCh("config", "" + Name + ": " + "CacheExpired, gonna try delete...");
+			Logger.DebugCh(RakshaConsts.LOG_CH, "" + Name + ": " + "CacheExpired, gonna try delete...");
 			DeleteCached();
 			wasLoaded += " -expired";
 		}
@@ -347,7 +347,7 @@ public class ConfigHandle<TO>
 		else
 		{
 			wasLoaded += " v" + to.GetVersion();
-			Logger.DebugCh("config", "Loaded " + wasLoaded + "\n" + System.Environment.StackTrace);
+			Logger.DebugCh(RakshaConsts.LOG_CH, "Loaded " + wasLoaded + "\n" + System.Environment.StackTrace);
 		}
 		return to;
 	}

@@ -1,7 +1,7 @@
 public static class RakshaConsts
 {
 	/// <summary>
-	/// Matches the "config" channel used as a literal elsewhere.
+	/// The log channel of the config handles.
 	/// </summary>
 	public const string LOG_CH = "config";
 }
